@@ -908,7 +908,7 @@ namespace DBManager
 					theParam += "'" + param[xx].ToString().Replace("'", "''") + "'";
 				}
 
-				if (IsOracleDatabase(strDBName)) callSql = "Call " + strProcessName + "(" + theParam;
+				if (IsOracleDatabase(strDBName)) callSql = "Call " + strProcessName + "(" + theParam + ");";
 				else callSql = "exec " + strProcessName + " " + theParam;
 
 				theResult = ExecuteSQL(strDBName,callSql);
