@@ -87,6 +87,11 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             AddParameter(theCmd, strName, dbType, ParameterDirection.Output, iSize, DBNull.Value);
         }
 
+        public object GetParameterValue(DbCommand theCmd, string strName)
+        {
+            return theCmd.Parameters[strName].Value;
+        }
+
         private static void AddParameter(DbCommand theCmd, string strName, DbType dbType, ParameterDirection direction, int iSize, object value)
         {
             DbParameter theParam = theCmd.CreateParameter();

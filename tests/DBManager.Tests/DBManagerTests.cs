@@ -12,7 +12,7 @@ namespace DBManager.Tests
 {
     /// <summary>
     /// DBReader、DBWriter、SQLHelper 在替身服务器上的测试
-    /// Plain：SQL Server 分支；Ora：Oracle 分支；Secret：加密的连接字符串
+    /// Plain：SQL Server 分支；Ora：Oracle 分支；OraFirst：首次调用即为事务的 Oracle 数据库；Secret：加密的连接字符串
     /// </summary>
     public class DBManagerTests
     {
@@ -99,6 +99,11 @@ namespace DBManager.Tests
             Assert.True(DBWriter.ExecuteLongSQL(Plain, "update t_exec set name = 'c' where id = 2", 5).bSucceedFlag);
             Assert.Equal("a,c", Value("select group_concat(name order by id) from t_exec"));
 
+            Assert.True(DBWriter.ExecuteSQL(Plain, "insert into t_exec values (%1, '%2')", 3, "O'Brien").bSucceedFlag);
+            Assert.True(DBWriter.ExecuteSQL(Plain, "insert into t_exec values (%*)", new ArrayList { 4, "d'e" }).bSucceedFlag);
+            Assert.True(DBWriter.ExecuteSQL(Plain, "insert into t_exec values (%1, '%2')", new object[] { 5, "f'g" }).bSucceedFlag);
+            Assert.Equal("O'Brien,d'e,f'g", Value("select group_concat(name order by id) from t_exec where id > 2"));
+
             Assert.False(DBWriter.ExecuteLongSQL(Plain, "select sleep(2) from (select 1 union select 2) t", 1).bSucceedFlag);
         }
 
@@ -137,6 +142,7 @@ namespace DBManager.Tests
             Run(Plain, "create or replace procedure p_none as begin select 'none' as v from dual; end;");
             Run(Plain, "create or replace procedure p_one(p_a varchar2) as begin select p_a as v from dual; end;");
             Run(Plain, "create or replace procedure p_two(p_a varchar2, p_b varchar2) as begin select p_a || p_b as v from dual; end;");
+            Run(Plain, "create or replace procedure p_out_only(p_out out varchar2) as begin p_out := 'only'; end;");
 
             DbParameter[] OutParams = { new MySqlParameter { ParameterName = "p_out", DbType = DbType.String, Size = 50, Direction = ParameterDirection.Output } };
             DBResult rs = DBWriter.ExecuteProcedure(Plain, "p_echo", new DbParameter[] { new MySqlParameter("p_in", "hi") }, ref OutParams);
@@ -144,9 +150,17 @@ namespace DBManager.Tests
             Assert.Equal("hi!", OutParams[0].Value);
             Assert.Equal("hi", rs.dtTable.Rows[0]["v"]);
 
+            DbParameter[] InParams = { new MySqlParameter { ParameterName = "p_skip", DbType = DbType.Object }, new MySqlParameter("p_in", "ho") };
+            rs = DBWriter.ExecuteProcedure(Plain, "p_echo", InParams, ref OutParams);
+            Assert.True(rs.bSucceedFlag, rs.strMessage);
+            Assert.Equal("ho!", OutParams[0].Value);
+            rs = DBWriter.ExecuteProcedure(Plain, "p_out_only", null, ref OutParams);
+            Assert.True(rs.bSucceedFlag, rs.strMessage);
+            Assert.Equal("only", OutParams[0].Value);
+
             Assert.Equal("none", DBWriter.ExecuteProcedure(Plain, "p_none").dtTable.Rows[0]["v"]);
             Assert.Equal("a", DBWriter.ExecuteProcedure(Plain, "p_one", new MySqlParameter("p_a", "a")).dtTable.Rows[0]["v"]);
-            DbParameter[] InParams = { new MySqlParameter("p_a", "a"), new MySqlParameter("p_b", "b") };
+            InParams = new DbParameter[] { new MySqlParameter("p_a", "a"), new MySqlParameter("p_b", "b") };
             Assert.Equal("ab", DBWriter.ExecuteProcedure(Plain, "p_two", InParams).dtTable.Rows[0]["v"]);
         }
 
@@ -187,6 +201,17 @@ namespace DBManager.Tests
         }
 
         [Fact]
+        public void TransactionAsTheFirstCallOnOracle()
+        {
+            Run(Plain, "create or replace table t_first (a varchar(10), b int)");
+            Run(Plain, "insert into t_first values (null, 0)");
+
+            DBResult rs = DBWriter.ExecuteTransaction("OraFirst", new object[] { "update t_first set b = 1 where a = ''" });
+            Assert.True(rs.bSucceedFlag, rs.strMessage);
+            Assert.Equal(1, Convert.ToInt32(Value("select b from t_first")));
+        }
+
+        [Fact]
         public void ExtendReplacesParameters()
         {
             DateTime theDate = new DateTime(2026, 1, 2, 3, 4, 5);
@@ -203,6 +228,7 @@ namespace DBManager.Tests
             string strSQL = "select '' as e from t where a = '' and b <> '' and c != ''";
             Assert.Equal("select '' as e from t where a  is null  and b  is not null  and c  is not null ", SQLHelper.CheckNull(Ora, strSQL));
             Assert.Equal(strSQL, SQLHelper.CheckNull(Plain, strSQL));
+            Assert.Equal("select 1 from t where a = '''b'", SQLHelper.Extend(Ora, "select 1 from t where a = '%1'", "'b"));
         }
 
         [Fact]
@@ -229,6 +255,19 @@ namespace DBManager.Tests
             string strLog = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "DBManager.log"));
             Assert.Contains("创建数据库连接失败:配置文件中没有数据库连接 NoSuchDatabase", strLog);
             Assert.Contains("(SQL：selec 1)", strLog);
+        }
+
+        [Fact]
+        public void FailuresReleaseTheirConnection()
+        {
+            string strSQL = "select variable_value from information_schema.global_status where variable_name = 'THREADS_CONNECTED'";
+            int iBefore = Convert.ToInt32(Value(strSQL));
+            for (int i = 0; i < 5; i++)
+            {
+                Failed(DBWriter.ExecuteSQL(Plain, "selec 3"), "(SQL：selec 3)");
+                Failed(DBReader.GetDataTable(Plain, "selec 4"), "(SQL：selec 4)");
+            }
+            Assert.InRange(Convert.ToInt32(Value(strSQL)), 0, iBefore + 1);
         }
     }
 }

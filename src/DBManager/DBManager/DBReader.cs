@@ -228,6 +228,7 @@ namespace DBManager
         {
             string strDBType = "";
 
+            CreateDB(strDBName); //数据库类型在创建数据库时得到
             if (m_DBTypeList.ContainsKey(strDBName))
                 strDBType = m_DBTypeList[strDBName];
 
@@ -352,6 +353,7 @@ namespace DBManager
             DBResult rs = new DBResult();
             DataSet ds = null;
             Database oDatabase = null;
+            System.Data.Common.DbConnection cn = null;
             try
             {
                 oDatabase = CreateDB(strDBName);
@@ -365,7 +367,7 @@ namespace DBManager
                 rs.bSucceedFlag = true;
                 if (rs.bSucceedFlag)
                 {
-                    System.Data.Common.DbConnection cn = oDatabase.CreateConnection();
+                    cn = oDatabase.CreateConnection();
                     cn.Open();
 
                     DbCommand cmd = cn.CreateCommand();
@@ -382,6 +384,11 @@ namespace DBManager
                 rs.bSucceedFlag = false;
                 rs.strMessage = "执行查询语句失败，原因：" + ex.Message + " (SQL：" + strSQL + ")";
                 ds = null;
+            }
+            finally
+            {
+                if (cn != null && cn.State != ConnectionState.Closed)
+                    cn.Close();
             }
 
             if (ds == null || ds.Tables.Count == 0)

@@ -214,6 +214,7 @@ namespace DBManager
 		{
 			string strType = "";
 
+			CreateDB(strDBName); //数据库类型在创建数据库连接时得到
 			if (m_DBTypeList.ContainsKey(strDBName)) strType = m_DBTypeList[strDBName];
 
 			if (strType == DB_TYPE_ORACLE) return true;
@@ -332,6 +333,7 @@ namespace DBManager
 
 			DBResult theResult = new DBResult();
 			Database theDB = null;
+			DbConnection cc = null;
 
 			try
 			{
@@ -343,7 +345,7 @@ namespace DBManager
 					return theResult;
 				}
 
-				DbConnection cc = theDB.CreateConnection(); //先创建连接2013.05.02
+				cc = theDB.CreateConnection(); //先创建连接2013.05.02
 
 				cc.Open();
 
@@ -369,6 +371,13 @@ namespace DBManager
 			{
 				theResult.bSucceedFlag = false;
 				theResult.strMessage = "执行查询语句失败，原因：" + e.Message + " (SQL：" + strSQL + ")";
+			}
+			finally
+			{
+				if (cc != null && cc.State != ConnectionState.Closed)
+				{
+					cc.Close();
+				}
 			}
 
 			WritLog(theResult);
@@ -908,7 +917,7 @@ namespace DBManager
 					theParam += "'" + param[xx].ToString().Replace("'", "''") + "'";
 				}
 
-				if (IsOracleDatabase(strDBName)) callSql = "Call " + strProcessName + "(" + theParam + ");";
+				if (IsOracleDatabase(strDBName)) callSql = strProcessName + "(" + theParam + ");";
 				else callSql = "exec " + strProcessName + " " + theParam;
 
 				theResult = ExecuteSQL(strDBName,callSql);
@@ -1007,7 +1016,7 @@ namespace DBManager
 						for (counter = 0; counter < OutParam.Length; counter++)
 						{
 							if (OutParam[counter].DbType == DbType.Object) continue;
-							OutParam[counter].Value = theCmd.Parameters[counter + InParam.Length].Value;
+							OutParam[counter].Value = theDB.GetParameterValue(theCmd, OutParam[counter].ParameterName);
 						}
 					}
 
@@ -1151,7 +1160,7 @@ namespace DBManager
 						for (counter = 0; counter < OutParam.Length; counter++)
 						{
 							if (OutParam[counter].DbType == DbType.Object) continue;
-							OutParam[counter].Value = theCmd.Parameters[counter + InParam.Length].Value;
+							OutParam[counter].Value = theDB.GetParameterValue(theCmd, OutParam[counter].ParameterName);
 						}
 					}
 

@@ -27,10 +27,10 @@ namespace DBManager
                 if (index > 0)
                 {
                     strTemp = sql.Substring(index);
-                    strTemp = Regex.Replace(strTemp, "<[\\s]*>[\\s]*\\'\\'", " is not null ", RegexOptions.IgnoreCase);
+                    strTemp = Regex.Replace(strTemp, "<[\\s]*>[\\s]*\\'\\'(?!\\')", " is not null ", RegexOptions.IgnoreCase);
                     
-                    strTemp = Regex.Replace(strTemp, "![\\s]*=[\\s]*\\'\\'", " is not null ", RegexOptions.IgnoreCase);
-                    strTemp = Regex.Replace(strTemp, "=[\\s]*\\'\\'", " is null ", RegexOptions.IgnoreCase);
+                    strTemp = Regex.Replace(strTemp, "![\\s]*=[\\s]*\\'\\'(?!\\')", " is not null ", RegexOptions.IgnoreCase);
+                    strTemp = Regex.Replace(strTemp, "=[\\s]*\\'\\'(?!\\')", " is null ", RegexOptions.IgnoreCase);
                     sql = sql.Substring(0, index) + strTemp;
                 }
                 return sql;
@@ -39,6 +39,16 @@ namespace DBManager
             {
                 return sql;
             }
+        }
+
+        /// <summary>
+        /// 参数值转为文本，其中的单引号写成两个，值留在sql语句的引号之内
+        /// </summary>
+        /// <param name="p"></param>
+        /// <returns></returns>
+        private static string Escape(object p)
+        {
+            return p.ToString().Replace("'", "''");
         }
 
         /// <summary>
@@ -62,7 +72,7 @@ namespace DBManager
         /// <returns></returns>
         public static string Extend(string strDBName, string sql, object p1)
         {
-            return CheckNull(strDBName, sql.Replace("%1", p1.ToString()));
+            return CheckNull(strDBName, sql.Replace("%1", Escape(p1)));
         }
 
         /// <summary>
@@ -75,7 +85,7 @@ namespace DBManager
         /// <returns></returns>
         public static string Extend(string strDBName, string sql, object p1, object p2)
         {
-            return CheckNull(strDBName, sql.Replace("%2", p2.ToString()).Replace("%1", p1.ToString()));
+            return CheckNull(strDBName, sql.Replace("%2", Escape(p2)).Replace("%1", Escape(p1)));
         }
 
 
@@ -90,7 +100,7 @@ namespace DBManager
         /// <returns></returns>
         public static string Extend(string strDBName, string sql, object p1, object p2, object p3)
         {
-            return CheckNull(strDBName, sql.Replace("%3", p3.ToString()).Replace("%2", p2.ToString()).Replace("%1", p1.ToString()));
+            return CheckNull(strDBName, sql.Replace("%3", Escape(p3)).Replace("%2", Escape(p2)).Replace("%1", Escape(p1)));
         }
 
 
@@ -107,7 +117,7 @@ namespace DBManager
         /// <returns></returns>
         public static string Extend(string strDBName, string sql, object p1, object p2, object p3, object p4)
         {
-            return CheckNull(strDBName, sql.Replace("%4", p4.ToString()).Replace("%3", p3.ToString()).Replace("%2", p2.ToString()).Replace("%1", p1.ToString()));
+            return CheckNull(strDBName, sql.Replace("%4", Escape(p4)).Replace("%3", Escape(p3)).Replace("%2", Escape(p2)).Replace("%1", Escape(p1)));
         }
 
         /// <summary>
@@ -123,7 +133,7 @@ namespace DBManager
         /// <returns></returns>
         public static string Extend(string strDBName, string sql, object p1, object p2, object p3, object p4, object p5)
         {
-            return CheckNull(strDBName, sql.Replace("%5", p5.ToString()).Replace("%4", p4.ToString()).Replace("%3", p3.ToString()).Replace("%2", p2.ToString()).Replace("%1", p1.ToString()));
+            return CheckNull(strDBName, sql.Replace("%5", Escape(p5)).Replace("%4", Escape(p4)).Replace("%3", Escape(p3)).Replace("%2", Escape(p2)).Replace("%1", Escape(p1)));
         }
 
         /// <summary>
@@ -140,7 +150,7 @@ namespace DBManager
         /// <returns></returns>
         public static string Extend(string strDBName, string sql, object p1, object p2, object p3, object p4, object p5, object p6)
         {
-            return CheckNull(strDBName, sql.Replace("%6", p6.ToString()).Replace("%5", p5.ToString()).Replace("%4", p4.ToString()).Replace("%3", p3.ToString()).Replace("%2", p2.ToString()).Replace("%1", p1.ToString()));
+            return CheckNull(strDBName, sql.Replace("%6", Escape(p6)).Replace("%5", Escape(p5)).Replace("%4", Escape(p4)).Replace("%3", Escape(p3)).Replace("%2", Escape(p2)).Replace("%1", Escape(p1)));
         }
 
         /// <summary>
@@ -170,7 +180,7 @@ namespace DBManager
                     else
                     {
                         strTemp.Append("'");
-                        strTemp.Append(px[i].ToString());
+                        strTemp.Append(Escape(px[i]));
                         strTemp.Append("', ");
                     }
 
@@ -193,7 +203,7 @@ namespace DBManager
                     }
                     else
                     {
-                        sql = sql.Replace("%" + (i + 1).ToString(), px[i].ToString());
+                        sql = sql.Replace("%" + (i + 1).ToString(), Escape(px[i]));
                     }
                 }
 
