@@ -122,17 +122,17 @@ namespace DBManager
 			if (m_DBArray.ContainsKey(strDBName)) return m_DBArray[strDBName];
 
 			Database theReturn = null;
-			Database m_TheDBWrite = null;
-			Microsoft.Practices.EnterpriseLibrary.Data.Oracle.OracleDatabase theDB2 = null;
+			Database theOriDB = null;
+			Microsoft.Practices.EnterpriseLibrary.Data.Oracle.OracleDatabase theOracleDB = null;
 
 			string strMsg = "";
 
 			try
 			{
-				m_TheDBWrite = DatabaseFactory.CreateDatabase(strDBName);
+				theOriDB = DatabaseFactory.CreateDatabase(strDBName);
 				try
 				{
-					string strConnectionString = m_TheDBWrite.ConnectionString;
+					string strConnectionString = theOriDB.ConnectionString;
 
 				
 					try
@@ -153,14 +153,14 @@ namespace DBManager
 					{
 						if (strConnectionString.ToUpper().IndexOf("MSDAORA") >= 0 || strConnectionString.ToUpper().IndexOf("ORAOLEDB") >= 0 || strConnectionString.ToUpper().IndexOf("ORACLE") >= 0)
 						{
-							int bb = strConnectionString.IndexOf(";", provPos);
-							if (bb > provPos) strConnectionString = strConnectionString.Substring(bb + 1);
+							int semiPos = strConnectionString.IndexOf(";", provPos);
+							if (semiPos > provPos) strConnectionString = strConnectionString.Substring(semiPos + 1);
 							else strConnectionString = strConnectionString.Substring(0, provPos);
-							theDB2 = new Microsoft.Practices.EnterpriseLibrary.Data.Oracle.OracleDatabase(strConnectionString);
+							theOracleDB = new Microsoft.Practices.EnterpriseLibrary.Data.Oracle.OracleDatabase(strConnectionString);
 						}
 						else
 						{
-							theDB2 = null;
+							theOracleDB = null;
 						}
 					}
 				}
@@ -177,13 +177,13 @@ namespace DBManager
 			if (!string.IsNullOrEmpty(strMsg)) WritLog(strMsg);
 
 
-			if (theDB2 != null)
+			if (theOracleDB != null)
 			{
-				m_DBArray.Add(strDBName, theDB2);
+				m_DBArray.Add(strDBName, theOracleDB);
 
 				m_DBTypeList.Add(strDBName, DB_TYPE_ORACLE);
 			
-				return theDB2;
+				return theOracleDB;
 			}
 			else if (theReturn != null)
 			{
@@ -285,12 +285,12 @@ namespace DBManager
 					return theResult;
 				}
 
-				DbConnection cc = theDB.CreateConnection(); //先创建连接
+				DbConnection theConn = theDB.CreateConnection(); //先创建连接
 
-				cc.Open();
+				theConn.Open();
 				try
 				{
-					DbCommand theCmd = cc.CreateCommand();
+					DbCommand theCmd = theConn.CreateCommand();
 					theCmd.CommandTimeout = timeout;
 					theCmd.CommandType = CommandType.Text;
 					theCmd.CommandText = strSQL;
@@ -303,7 +303,7 @@ namespace DBManager
 					theResult.strMessage = "执行查询语句失败，原因：" + e.Message + " (SQL：" + strSQL + ")";
 				}
 
-				cc.Close();
+				theConn.Close();
 			}
 			catch (Exception e)
 			{
@@ -333,7 +333,7 @@ namespace DBManager
 
 			DBResult theResult = new DBResult();
 			Database theDB = null;
-			DbConnection cc = null;
+			DbConnection theConn = null;
 
 			try
 			{
@@ -345,11 +345,11 @@ namespace DBManager
 					return theResult;
 				}
 
-				cc = theDB.CreateConnection(); //先创建连接2013.05.02
+				theConn = theDB.CreateConnection(); //先创建连接2013.05.02
 
-				cc.Open();
+				theConn.Open();
 
-				DbCommand theCmd = cc.CreateCommand();
+				DbCommand theCmd = theConn.CreateCommand();
 				theCmd.CommandTimeout = timeout;
 				theCmd.CommandType = CommandType.Text;
 
@@ -361,7 +361,7 @@ namespace DBManager
 				theCmd.CommandText = strSQL;
 				theCmd.ExecuteNonQuery();
 
-				cc.Close();
+				theConn.Close();
 
 				theResult.bSucceedFlag = true;
 
@@ -374,9 +374,9 @@ namespace DBManager
 			}
 			finally
 			{
-				if (cc != null && cc.State != ConnectionState.Closed)
+				if (theConn != null && theConn.State != ConnectionState.Closed)
 				{
-					cc.Close();
+					theConn.Close();
 				}
 			}
 
@@ -462,13 +462,13 @@ namespace DBManager
 
 			
 				DbCommand theCmd = null;
-				DbConnection cc = null;
+				DbConnection theConn = null;
 				try
 				{
-					cc = theDB.CreateConnection(); //先创建连接
-					cc.Open();
+					theConn = theDB.CreateConnection(); //先创建连接
+					theConn.Open();
 
-					theCmd = cc.CreateCommand();
+					theCmd = theConn.CreateCommand();
 					theCmd.CommandTimeout = 60;
 					theCmd.CommandText = strSQL;
 
@@ -501,9 +501,9 @@ namespace DBManager
 						theCmd.Dispose();
 					}
 
-					if (cc != null && cc.State != ConnectionState.Closed)
+					if (theConn != null && theConn.State != ConnectionState.Closed)
 					{
-						cc.Close();
+						theConn.Close();
 					}
 				}
 
@@ -536,13 +536,13 @@ namespace DBManager
 				}
 
 				DbCommand theCmd = null;
-				DbConnection cc = null;
+				DbConnection theConn = null;
 				try
 				{
 
-					cc = theDB.CreateConnection(); //先创建连接
-					cc.Open();
-					theCmd = cc.CreateCommand();
+					theConn = theDB.CreateConnection(); //先创建连接
+					theConn.Open();
+					theCmd = theConn.CreateCommand();
 					theCmd.CommandTimeout = 60;
 					theCmd.CommandText = strSQL;
 
@@ -575,9 +575,9 @@ namespace DBManager
 						theCmd.Dispose();
 					}
 
-					if (cc != null && cc.State != ConnectionState.Closed)
+					if (theConn != null && theConn.State != ConnectionState.Closed)
 					{
-						cc.Close();
+						theConn.Close();
 					}
 
 					if (ds == null || ds.Tables.Count == 0)
@@ -621,12 +621,12 @@ namespace DBManager
 				
 
 				DbCommand theCmd = null;
-				DbConnection cc = null;
+				DbConnection theConn = null;
 				try
 				{
-					cc = theDB.CreateConnection(); //先创建连接
-					cc.Open();
-					theCmd = cc.CreateCommand();
+					theConn = theDB.CreateConnection(); //先创建连接
+					theConn.Open();
+					theCmd = theConn.CreateCommand();
 					theCmd.CommandText = strSQL;
 
 					for (int xx = 1; xx <= data.Count; xx++)
@@ -662,9 +662,9 @@ namespace DBManager
 						theCmd.Dispose();
 					}
 
-					if (cc != null && cc.State != ConnectionState.Closed)
+					if (theConn != null && theConn.State != ConnectionState.Closed)
 					{
-						cc.Close();
+						theConn.Close();
 					}
 				}
 
