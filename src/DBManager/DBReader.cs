@@ -107,8 +107,7 @@ namespace DBManager
                     byte[] buffer = new byte[decryptString.Length / 2];
                     for (int i = 0; i < decryptString.Length / 2; i++)
                     {
-                        int num2 = Convert.ToInt32(decryptString.Substring(i * 2, 2), 0x10);
-                        buffer[i] = (byte)num2;
+                        buffer[i] = (byte)Convert.ToInt32(decryptString.Substring(i * 2, 2), 16);
                     }
                     objDESCrypto.Key = System.Text.Encoding.ASCII.GetBytes(key);
                     objDESCrypto.IV = System.Text.Encoding.ASCII.GetBytes(key);
@@ -450,7 +449,7 @@ namespace DBManager
 
                 if (oDatabase != null)
                 {
-                    ds = ((Database)oDatabase).ExecuteDataSet(CommandType.Text, strSQL2);
+                    ds = oDatabase.ExecuteDataSet(CommandType.Text, strSQL2);
 
                     rs.bSucceedFlag = true;
                 }

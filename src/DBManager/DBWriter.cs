@@ -72,8 +72,7 @@ namespace DBManager
                     var inputByteArray = new byte[len];
                     for (var x = 0; x < len; x++)
                     {
-                        var i = System.Convert.ToInt32(decryptString.Substring(x * 2, 2), 16);
-                        inputByteArray[x] = (byte)i;
+                        inputByteArray[x] = (byte)System.Convert.ToInt32(decryptString.Substring(x * 2, 2), 16);
                     }
                     #endregion
                     //建立加密对象的密钥和偏移量
@@ -695,7 +694,6 @@ namespace DBManager
 			DBResult theResult = new DBResult();
 			Microsoft.Practices.EnterpriseLibrary.Data.Oracle.OracleDatabase theDB = null;
 			String sql = SQLHelper.Extend(strDBName, strSQL);
-			DataSet ds = new DataSet();
 			System.Data.OracleClient.OracleConnection objConn = null;
 			System.Data.OracleClient.OracleCommand objCmd = null;
 			try
@@ -725,7 +723,6 @@ namespace DBManager
 
 				theResult.bSucceedFlag = false;
 				theResult.strMessage = "oracle数据保存失败:" + ee.Message;
-				ds = null;
 
 			}
 			finally
@@ -761,7 +758,6 @@ namespace DBManager
 			DBResult theResult = new DBResult();
 			Microsoft.Practices.EnterpriseLibrary.Data.Oracle.OracleDatabase theDB = null;
 			String sql = SQLHelper.Extend(strDBName, strSQL);
-			DataSet ds = new DataSet();
 			System.Data.OracleClient.OracleConnection objConn = null;
 			System.Data.OracleClient.OracleCommand objCmd = null;
 			try
@@ -800,7 +796,6 @@ namespace DBManager
 
 				theResult.bSucceedFlag = false;
 				theResult.strMessage = "oracle数据保存失败:" + ee.Message;
-				ds = null;
 
 			}
 			finally
